@@ -154,7 +154,7 @@ namespace PPTVideo
                         }
                         else
                         {
-                            Console.WriteLine("Error: Missing output file argument.");
+                            Console.WriteLine("Error: Missing registration code argument.");
                             return 0;
                         }
                         break;
