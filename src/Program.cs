@@ -232,7 +232,10 @@ namespace PPTVideo
                         lastSize = fileInfo.Length;
                     }
                     catch { }
-                } while (lastSize == 0);
+                } while (objPres.CreateVideoStatus == PpMediaTaskStatus.ppMediaTaskStatusInProgress || objPres.CreateVideoStatus == PpMediaTaskStatus.ppMediaTaskStatusQueued);
+
+                if (objPres.CreateVideoStatus == PpMediaTaskStatus.ppMediaTaskStatusFailed)
+                    throw new Exception("PowerPoint couldn't export the video.");
 
                 // Quit Power
                 objApp.Quit();

@@ -73,7 +73,7 @@ namespace PPTVideo.Tests
 
             Assert.Equal(1, Run(out string output, "-$", "WRONG", "-i", deck, "-o", Path.Combine(folder, "deck.wmv")));
             Assert.Contains("Remaining trial attempts: 4", output);
-            Assert.Contains("ppSaveAsWMV", File.ReadAllText(Path.Combine(folder, "deck.wmv")));
+            Assert.Equal("ppSaveAsWMV video of " + deck + " (6 bytes)\n", File.ReadAllText(Path.Combine(folder, "deck.wmv")));
             Assert.Equal("1", File.ReadAllText(trialCountFile));
 
             Assert.Equal(1, Run(out output, "-$", "WRONG", "-i", deck, "-o", Path.Combine(folder, "deck.mp4"), "-d"));

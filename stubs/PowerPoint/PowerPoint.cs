@@ -1,6 +1,8 @@
 // Stand-in for PowerPoint, a host program that cannot run here: only what src/Program.cs calls.
-// SaveAs writes a small file that names the format and the presentation instead of a real video.
+// SaveAs writes a small file that names the format and the presentation instead of a real video,
+// finishing it in the background after SaveAs returns, as PowerPoint's video export does.
 using System.IO;
+using System.Threading;
 
 namespace Microsoft.Office.Core
 {
@@ -18,6 +20,14 @@ namespace Microsoft.Office.Interop.PowerPoint
     {
         ppSaveAsWMV = 37,
         ppSaveAsMP4 = 39
+    }
+
+    public enum PpMediaTaskStatus
+    {
+        ppMediaTaskStatusInProgress = 1,
+        ppMediaTaskStatusQueued = 2,
+        ppMediaTaskStatusDone = 3,
+        ppMediaTaskStatusFailed = 4
     }
 
     public class Application
@@ -48,9 +58,19 @@ namespace Microsoft.Office.Interop.PowerPoint
             this.fullName = fullName;
         }
 
+        public PpMediaTaskStatus CreateVideoStatus { get; private set; }
+
         public void SaveAs(string FileName, PpSaveAsFileType FileFormat)
         {
-            File.WriteAllText(FileName, FileFormat + " video of " + fullName + " (" + new FileInfo(fullName).Length + " bytes)\n");
+            long length = new FileInfo(fullName).Length;
+            CreateVideoStatus = PpMediaTaskStatus.ppMediaTaskStatusInProgress;
+            File.WriteAllText(FileName, FileFormat + " video of " + fullName);
+            new Thread(() =>
+            {
+                Thread.Sleep(1500);
+                File.AppendAllText(FileName, " (" + length + " bytes)\n");
+                CreateVideoStatus = PpMediaTaskStatus.ppMediaTaskStatusDone;
+            }).Start();
         }
     }
 }
