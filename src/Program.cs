@@ -239,6 +239,7 @@ namespace PPTVideo
 
                 // Quit Power
                 objApp.Quit();
+                objApp = null;
 
                 if (deleteFlag)
                     File.Delete(inputFile);
@@ -247,6 +248,8 @@ namespace PPTVideo
             catch (Exception ex)
             {
                 Console.WriteLine("Error: " + ex.Message);
+                if (objApp != null)
+                    objApp.Quit();
                 return 0;
             }
 
