@@ -106,7 +106,7 @@ namespace PPTVideo
             {
                 Console.WriteLine("No command-line arguments provided.");
                 Console.WriteLine(str);
-                return 0;
+                return 1;
             }
 
             string inputFile = "";
@@ -130,7 +130,7 @@ namespace PPTVideo
                         else
                         {
                             Console.WriteLine("Error: Missing input file argument.");
-                            return 0;
+                            return 1;
                         }
                         break;
                     case "-o":
@@ -143,7 +143,7 @@ namespace PPTVideo
                         else
                         {
                             Console.WriteLine("Error: Missing output file argument.");
-                            return 0;
+                            return 1;
                         }
                         break;
                     case "-$":
@@ -155,7 +155,7 @@ namespace PPTVideo
                         else
                         {
                             Console.WriteLine("Error: Missing registration code argument.");
-                            return 0;
+                            return 1;
                         }
                         break;
                     
@@ -164,7 +164,7 @@ namespace PPTVideo
                         break;
                     default:
                         Console.WriteLine("Error: Unknown argument '" + args[i] + "'.");
-                        return 0;
+                        return 1;
                 }
             }
 
@@ -173,14 +173,14 @@ namespace PPTVideo
             {
                 Console.WriteLine("Error: Missing input file argument.");
                 Console.WriteLine(str);
-                return 0; // Exit the Program
+                return 1; // Exit the Program
             }
 
             if (outputFile == "")
             {
                 Console.WriteLine("Error: Missing output file argument.");
                 Console.WriteLine(str);
-                return 0; // Exit the Program
+                return 1; // Exit the Program
             }
 
 
@@ -197,7 +197,7 @@ namespace PPTVideo
                 {
                     MessageBox.Show("The trial period has reached its limit. Please purchase the full version on https://vendor.example site.", "Trial Limit Exceeded", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     Process.Start("https://vendor.example/powerpoint-to-video-converter-command-line");
-                    return 0;
+                    return 1;
                 }
 
                 trialCount++;
@@ -250,11 +250,11 @@ namespace PPTVideo
                 Console.WriteLine("Error: " + ex.Message);
                 if (objApp != null)
                     objApp.Quit();
-                return 0;
+                return 1;
             }
 
 
-            return 1;
+            return 0;
         }
     }
 }

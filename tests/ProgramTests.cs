@@ -47,7 +47,7 @@ namespace PPTVideo.Tests
         [Fact]
         public void NoArgumentsPrintsUsage()
         {
-            Assert.Equal(0, Run(out string output));
+            Assert.Equal(1, Run(out string output));
             Assert.Contains("No command-line arguments provided.", output);
             Assert.Contains("Usage: PPTVideo.exe -$ XXXXXXXXXXXXX -i <infile.pps> -o <outfile.mp4> [-d]", output);
         }
@@ -59,7 +59,7 @@ namespace PPTVideo.Tests
         [InlineData("Error: Missing registration code argument.", "-i", "deck.pptx", "-o", "deck.mp4", "-$")]
         public void BadCommandLinePrintsItsError(string error, params string[] args)
         {
-            Assert.Equal(0, Run(out string output, args));
+            Assert.Equal(1, Run(out string output, args));
             Assert.StartsWith(error, output);
         }
 
@@ -71,12 +71,12 @@ namespace PPTVideo.Tests
             File.WriteAllText(deck, "slides");
             File.WriteAllText(trialCountFile, "0");
 
-            Assert.Equal(1, Run(out string output, "-$", "WRONG", "-i", deck, "-o", Path.Combine(folder, "deck.wmv")));
+            Assert.Equal(0, Run(out string output, "-$", "WRONG", "-i", deck, "-o", Path.Combine(folder, "deck.wmv")));
             Assert.Contains("Remaining trial attempts: 4", output);
             Assert.Equal("ppSaveAsWMV video of " + deck + " (6 bytes)\n", File.ReadAllText(Path.Combine(folder, "deck.wmv")));
             Assert.Equal("1", File.ReadAllText(trialCountFile));
 
-            Assert.Equal(1, Run(out output, "-$", "WRONG", "-i", deck, "-o", Path.Combine(folder, "deck.mp4"), "-d"));
+            Assert.Equal(0, Run(out output, "-$", "WRONG", "-i", deck, "-o", Path.Combine(folder, "deck.mp4"), "-d"));
             Assert.Contains("Remaining trial attempts: 3", output);
             Assert.Contains("ppSaveAsMP4", File.ReadAllText(Path.Combine(folder, "deck.mp4")));
             Assert.Equal("2", File.ReadAllText(trialCountFile));
@@ -120,7 +120,7 @@ namespace PPTVideo.Tests
             string folder = TempFolder();
             File.WriteAllText(trialCountFile, "0");
 
-            Assert.Equal(0, Run(out string output, "-$", "WRONG", "-i", Path.Combine(folder, "none.pptx"), "-o", Path.Combine(folder, "none.mp4")));
+            Assert.Equal(1, Run(out string output, "-$", "WRONG", "-i", Path.Combine(folder, "none.pptx"), "-o", Path.Combine(folder, "none.mp4")));
             Assert.Contains("Error: ", output);
             Assert.False(File.Exists(Path.Combine(folder, "none.mp4")));
         }
