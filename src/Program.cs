@@ -94,18 +94,18 @@ namespace PPTVideo
 
         static int Main(string[] args)
         {
-            string str = "";
-            str += "Usage: PPTVideo.exe -$ XXXXXXXXXXXXX -i <infile.ppt> -o <outfile.wmv> [-d]\n";
-            str += "Usage: PPTVideo.exe -$ XXXXXXXXXXXXX -i <infile.pptx> -o <outfile.wmv> [-d]\n";
-            str += "Usage: PPTVideo.exe -$ XXXXXXXXXXXXX -i <infile.pps> -o <outfile.wmv> [-d]\n";
-            str += "Usage: PPTVideo.exe -$ XXXXXXXXXXXXX -i <infile.ppt> -o <outfile.mp4> [-d]\n";
-            str += "Usage: PPTVideo.exe -$ XXXXXXXXXXXXX -i <infile.pptx> -o <outfile.mp4> [-d]\n";
-            str += "Usage: PPTVideo.exe -$ XXXXXXXXXXXXX -i <infile.pps> -o <outfile.mp4> [-d]\n";
+            string usage = "";
+            usage += "Usage: PPTVideo.exe -$ XXXXXXXXXXXXX -i <infile.ppt> -o <outfile.wmv> [-d]\n";
+            usage += "Usage: PPTVideo.exe -$ XXXXXXXXXXXXX -i <infile.pptx> -o <outfile.wmv> [-d]\n";
+            usage += "Usage: PPTVideo.exe -$ XXXXXXXXXXXXX -i <infile.pps> -o <outfile.wmv> [-d]\n";
+            usage += "Usage: PPTVideo.exe -$ XXXXXXXXXXXXX -i <infile.ppt> -o <outfile.mp4> [-d]\n";
+            usage += "Usage: PPTVideo.exe -$ XXXXXXXXXXXXX -i <infile.pptx> -o <outfile.mp4> [-d]\n";
+            usage += "Usage: PPTVideo.exe -$ XXXXXXXXXXXXX -i <infile.pps> -o <outfile.mp4> [-d]\n";
 
             if (args.Length == 0)
             {
                 Console.WriteLine("No command-line arguments provided.");
-                Console.WriteLine(str);
+                Console.WriteLine(usage);
                 return 1;
             }
 
@@ -172,14 +172,14 @@ namespace PPTVideo
             if (inputFile == "")
             {
                 Console.WriteLine("Error: Missing input file argument.");
-                Console.WriteLine(str);
+                Console.WriteLine(usage);
                 return 1; // Exit the Program
             }
 
             if (outputFile == "")
             {
                 Console.WriteLine("Error: Missing output file argument.");
-                Console.WriteLine(str);
+                Console.WriteLine(usage);
                 return 1; // Exit the Program
             }
 
