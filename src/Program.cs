@@ -237,7 +237,7 @@ namespace PPTVideo
                 if (objPres.CreateVideoStatus == PpMediaTaskStatus.ppMediaTaskStatusFailed)
                     throw new Exception("PowerPoint couldn't export the video.");
 
-                // Quit Power
+                // Quit PowerPoint
                 objApp.Quit();
                 objApp = null;
 
